@@ -415,9 +415,7 @@ namespace Obrotro.EngineUI.App
 
                     if (metrics.ContributingMetrics.HasFlag(ConnectionStrengthMetric.WIFI_SIGNAL_STRENGTH))
                     {
-                        // The string, raw dBm value and visibility are refreshed only when the
-                        // score changes. A new dBm value with the same score keeps the old text.
-                        if (model.SignalStrengthScore != metrics.WirelessSignalStrengthScore)
+                        if (model.signalStrength != metrics.WirelessSignalStrength)
                         {
                             model.SignalStrengthScoreString = string.Format("{0}({1})", model.ConvertScoreToStatusString(metrics.WirelessSignalStrengthScore), metrics.WirelessSignalStrength);
                             model.signalStrength = metrics.WirelessSignalStrength;
@@ -499,11 +497,9 @@ namespace Obrotro.EngineUI.App
 
             ShouldRecommendationsBeShown = Microsoft.UI.Xaml.Visibility.Collapsed;
 
-            // The lists are cleared in place rather than replaced. Because a List raises no change
-            // notification, bindings see the new items only when the properties are raised again
-            // elsewhere.
-            FirstRecommendation.Clear();
-            OtherRecommendations.Clear();
+            // New lists are filled and then assigned, so the bindings are raised with the new items.
+            List<Recommendation> firstRecommendation = [];
+            List<Recommendation> otherRecommendations = [];
 
             ResourceManager resourceManager = new ResourceManager();
             string networkTitle = resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/item_network/Text").ValueAsString;
@@ -511,28 +507,31 @@ namespace Obrotro.EngineUI.App
 
             if (metrics.ContributingMetrics.HasFlag(ConnectionStrengthMetric.ROUND_TRIP_TIME) && metrics.RoundTripTimeScore <= ConnectionStrengthScore.Fair)
             {
-                FirstRecommendation.Add(new Recommendation(networkTitle, resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/suggested_fix_latency/Text").ValueAsString));
+                firstRecommendation.Add(new Recommendation(networkTitle, resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/suggested_fix_latency/Text").ValueAsString));
             }
 
             if (metrics.ContributingMetrics.HasFlag(ConnectionStrengthMetric.BANDWIDTH) && metrics.EstimatedBandwidthStrengthScore <= ConnectionStrengthScore.Fair)
             {
                 // Whichever fix is found first fills FirstRecommendation, so it holds at most one
                 // item. Checks run in the order latency, bandwidth, packet loss, Wi-Fi.
-                List<Recommendation> firstOrOtherRecommendation = FirstRecommendation.Count == 0 ? FirstRecommendation : OtherRecommendations;
+                List<Recommendation> firstOrOtherRecommendation = firstRecommendation.Count == 0 ? firstRecommendation : otherRecommendations;
                 firstOrOtherRecommendation.Add(new Recommendation(deviceTitle, resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/suggested_fix_bandwidth/Text").ValueAsString));
             }
 
             if (metrics.ContributingMetrics.HasFlag(ConnectionStrengthMetric.PACKET_LOSS) && metrics.PacketLossScore <= ConnectionStrengthScore.Fair)
             {
-                List<Recommendation> firstOrOtherRecommendation = FirstRecommendation.Count == 0 ? FirstRecommendation : OtherRecommendations;
+                List<Recommendation> firstOrOtherRecommendation = firstRecommendation.Count == 0 ? firstRecommendation : otherRecommendations;
                 firstOrOtherRecommendation.Add(new Recommendation(networkTitle, resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/suggested_fix_packet_loss/Text").ValueAsString));
             }
 
             if (metrics.ContributingMetrics.HasFlag(ConnectionStrengthMetric.WIFI_SIGNAL_STRENGTH) && metrics.WirelessSignalStrengthScore <= ConnectionStrengthScore.Fair)
             {
-                List<Recommendation> firstOrOtherRecommendation = FirstRecommendation.Count == 0 ? FirstRecommendation : OtherRecommendations;
+                List<Recommendation> firstOrOtherRecommendation = firstRecommendation.Count == 0 ? firstRecommendation : otherRecommendations;
                 firstOrOtherRecommendation.Add(new Recommendation(networkTitle, resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/suggested_fix_wifi_signal_strength/Text").ValueAsString));
             }
+
+            FirstRecommendation = firstRecommendation;
+            OtherRecommendations = otherRecommendations;
 
             // Recommendations are shown only when the overall score is Fair or worse. Poor
             // individual metrics alone are not enough.
@@ -770,9 +769,8 @@ namespace Obrotro.EngineUI.App
             InitializeWithWindow.Initialize(savePicker, windowHandle);
             savePicker.SuggestedStartLocation = PickerLocationId.Downloads;
             DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            // Whole seconds since 1970-01-01. DateTime.Now is local time while the epoch is UTC,
-            // so the number is offset by the local UTC offset. The value is cast to int.
-            var timeStamp = (int)(DateTime.Now - UnixEpoch).TotalSeconds;
+            // Whole seconds since 1970-01-01 UTC. The value is cast to int.
+            var timeStamp = (int)(DateTime.UtcNow - UnixEpoch).TotalSeconds;
             savePicker.FileTypeChoices.Add("Plain Text", [".txt"]);
             savePicker.SuggestedFileName = "Obrotro_CSI_" + this.TransactionId + "_" + timeStamp.ToString() + ".txt";
 

@@ -417,11 +417,11 @@ namespace Obrotro.EngineUI.App
         }
 
         /// <summary>
-        /// Only these flyouts count. The switch-desktops menu is not checked here.
+        /// Whether any of the toolbar's flyouts or menus is open.
         /// </summary>
         internal bool HasOpenFlyout
         {
-            get => _MenuFlyout_Shortcuts.IsOpen || _MenuFlyout_Devices.IsOpen || ConnectionStrengthIndicatorFlyout.IsOpen || _MenuFlyout_MultiMonitor.IsOpen;
+            get => _MenuFlyout_SwitchDesktops.IsOpen || _MenuFlyout_Shortcuts.IsOpen || _MenuFlyout_Devices.IsOpen || ConnectionStrengthIndicatorFlyout.IsOpen || _MenuFlyout_MultiMonitor.IsOpen;
         }
     }
 }

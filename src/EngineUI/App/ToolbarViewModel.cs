@@ -557,7 +557,7 @@ internal partial class ToolbarViewModel : ObservableObject
             (prevDockPosition == DockPosition.Left && DockPosition == DockPosition.Top))
         {
             newX = x - ScaledHeight / 2;
-            newY = y - ScaledHeight / 2;
+            newY = y - ScaledWidth / 2;
         }
         else if ((prevDockPosition == DockPosition.Right && DockPosition == DockPosition.Bottom) || 
             (prevDockPosition == DockPosition.Left && DockPosition == DockPosition.Bottom))
