@@ -10,9 +10,6 @@ using Microsoft.UI.Xaml.Media.Imaging;
 using Microsoft.UI.Xaml.Navigation;
 using Microsoft.Windows.ApplicationModel.Resources;
 using Obrotro.Diagnostics.Tracing;
-using Valence.Tracing;
-using Obrotro.EngineUI.App.Models;
-using Obrotro.EngineUI.App.ViewModels;
 
 namespace Obrotro.EngineUI.App
 {

@@ -4,7 +4,6 @@ using Obrotro.Diagnostics.Tracing;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Obrotro.Diagnostics.Tracing.Processors;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Microsoft.Windows.ApplicationModel.Resources;

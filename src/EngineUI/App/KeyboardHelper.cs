@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Security;
 using Obrotro.Diagnostics.Tracing;
-using Windows.Win32.System.Com;
 using System.Threading;
 using Windows.Win32.Foundation;
 using Windows.Win32;
@@ -10,7 +9,6 @@ using Windows.Win32.UI.Input.KeyboardAndMouse;
 using Windows.Win32.UI.WindowsAndMessaging;
 using System;
 using Windows.Win32.System.Threading;
-using Obrotro.SecureICA.SettingsMgr.Authentication;
 using System.Text.RegularExpressions;
 
 namespace Obrotro.EngineUI.App;
@@ -43,7 +41,7 @@ internal static partial class KeyboardHelper
         // the message is posted.
         Thread thread = new Thread(() =>
         {
-            CCMResult rtnValue = NativeMethods.CCMPrivateSE_PostMessage(App.Parameters.SessionId, (uint)WindowMessage.WM_KEYDOWN, (uint)uKey, uScanCode, false);
+            CCMResult rtnValue = NativeMethods.CCMPrivateSE_PostMessage(App.Parameters.SessionId, (uint)PInvoke.WM_KEYDOWN, (uint)uKey, uScanCode, false);
             Log.TraceInformation("Return value = {0}", rtnValue);
         })
         { };
@@ -72,7 +70,7 @@ internal static partial class KeyboardHelper
 
         Thread thread = new Thread(() =>
         {
-            CCMResult rtnValue = NativeMethods.CCMPrivateSE_PostMessage(App.Parameters.SessionId, (uint)WindowMessage.WM_KEYUP, (uint)uKey, uScanCode, true);
+            CCMResult rtnValue = NativeMethods.CCMPrivateSE_PostMessage(App.Parameters.SessionId, (uint)PInvoke.WM_KEYUP, (uint)uKey, uScanCode, true);
             Log.TraceInformation("Return value = {0}", rtnValue);
         })
         { };

@@ -199,7 +199,7 @@ namespace Obrotro.EngineUI.App
                 WindowMessageComm.PostMessage(App.SessionWindowHandle, WindowMessageType.UI2ENG_Maximize, (UIntPtr)2, (IntPtr)layoutMask);
 
                 if (App.PerDesktopSettings != null)
-                    App.PerDesktopSettings.FullscreenMode = Obrotro.Settings.Library.FullscreenMode.MultipleMonitors;
+                    App.PerDesktopSettings.FullscreenMode = Obrotro.Settings.Library.FullscreenMode.CustomLayout;
 
                 Session.Toolbar.UpdateMultiMonitorOptions();
                 Session.Toolbar.UpdateFullscreenRestoreButtons(true);

@@ -77,7 +77,7 @@ namespace Obrotro.EngineUI.App
 
         private void MultiMonitorCustomLayout_Loaded(object sender, RoutedEventArgs e)
         {
-            _rasterizationScale = this.GetRasterizationScale();
+            _rasterizationScale = WindowManagerHelper.GetRasterizationScale(this);
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace Obrotro.EngineUI.App
 
         public void Move(double x, double y)
         {
-            double currentRasterScale = this.GetRasterizationScale();
+            double currentRasterScale = WindowManagerHelper.GetRasterizationScale(this);
             if (_rasterizationScale != currentRasterScale)
             {
                 this.MoveAndResize(x, y, ViewModel.Width, ViewModel.Height);
@@ -110,7 +110,7 @@ namespace Obrotro.EngineUI.App
             }
             else
             {
-                WindowExtensions.Move(this, (int)x, (int)y);
+                WinUIEx.WindowExtensions.Move(this, (int)x, (int)y);
             }
         }
     }

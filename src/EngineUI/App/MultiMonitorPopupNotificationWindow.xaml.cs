@@ -49,7 +49,7 @@ namespace Obrotro.EngineUI.App
 
         private unsafe void Manager_WindowMessageReceived(object sender, global::WinUIEx.Messaging.WindowMessageEventArgs e)
         {
-            if (e.Message.MessageId == WindowMessage.WM_WINDOWPOSCHANGING)
+            if (e.Message.MessageId == Windows.Win32.PInvoke.WM_WINDOWPOSCHANGING)
             {
                 // WM_WINDOWPOSCHANGING lets the position be edited before it is applied, so
                 // z-order is rewritten here on every move, resize or restack to keep this popup
@@ -65,7 +65,7 @@ namespace Obrotro.EngineUI.App
         private void MultiMonitorPopupNotificationWindow_Activated(object sender, WindowActivatedEventArgs args)
         {
             WindowManagerHelper.OnWindowActivated(sender, args,
-                moveWindow: () => WindowManagerHelper.MoveWindowBelow(App.SessionWindowHandle, this));
+                onActivated: () => WindowManagerHelper.MoveWindowBelow(App.SessionWindowHandle, this));
         }
 
         public void Destroy()
@@ -77,7 +77,7 @@ namespace Obrotro.EngineUI.App
 
         private void MultiMonitorPopupNotificationWindow_Closed(object sender, WindowEventArgs args)
         {
-            MyTraceModule.TraceInformation("MultiMonitorPopupNotificationWindow window closed.");
+            Log.TraceInformation("MultiMonitorPopupNotificationWindow window closed.");
         }
 
         private void MultiMonitorPopupNotification_SizeChanged(object sender, Microsoft.UI.Xaml.SizeChangedEventArgs e)

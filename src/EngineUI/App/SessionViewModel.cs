@@ -109,7 +109,7 @@ internal partial class SessionViewModel : ObservableObject
 
     public void Initialize()
     {
-        Tracing.TraceInformation("Initializing session.");
+        Log.TraceInformation("Initializing session.");
 
         // Desktop settings could possibly be null if it fails to instantiate, so we check here to prevent any NullReferenceExceptions.
         if (App.DesktopSettings != null)
@@ -134,7 +134,7 @@ internal partial class SessionViewModel : ObservableObject
         // not apply the new one.
         DesktopMode from = this.DesktopMode;
         DesktopMode to = args.Value;
-        Tracing.TraceInformation("The settings event DesktopMode has fired: [OldValue: {0}, NewValue: {1}]", from, to);
+        Log.TraceInformation("The settings event DesktopMode has fired: [OldValue: {0}, NewValue: {1}]", from, to);
     }
 
     private void SessionViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
@@ -151,7 +151,7 @@ internal partial class SessionViewModel : ObservableObject
     {
         // The session watcher is stopped first, before any windows are torn down.
         SessionWatcher.Stop();
-        Tracing.TraceInformation("Destroying windows.");
+        Log.TraceInformation("Destroying windows.");
 
         // Delete the multi-monitor custom layout windows.
         MultiMonitorPopupNotification?.Close();
@@ -192,7 +192,7 @@ internal partial class SessionViewModel : ObservableObject
     public void Move(double x, double y)
     {
         
-        Tracing.TraceVerbose("Session window moved to position: ({0}, {1})", x, y);
+        Log.TraceVerbose("Session window moved to position: ({0}, {1})", x, y);
         // The deltas are taken before X and Y are overwritten, so the toolbar keeps its offset
         // from the session. While X or Y is still NaN, the delta is NaN and so is the toolbar
         // position.
@@ -225,7 +225,7 @@ internal partial class SessionViewModel : ObservableObject
         MultiMonitorPopupNotification?.Recenter();
 
         // Keep toolbar at the same relative dock position.
-        if (Toolbar != null && Toolbar.AllowMoving && DesktopMode == DesktopMode.Normal)
+        if (Toolbar != null && Toolbar.AllowMoving && DesktopMode == DesktopMode.Windowed)
         {
             var x = Toolbar.X;
             var y = Toolbar.Y;
@@ -248,7 +248,7 @@ internal partial class SessionViewModel : ObservableObject
 
     public void Show()
     {
-        Tracing.TraceInformation("Showing windows.");
+        Log.TraceInformation("Showing windows.");
 
         // Show the session detail toolbar window, if it is available.
         if (App.ToolbarWindow != null && !App.ToolbarWindow.Visible)
@@ -271,7 +271,7 @@ internal partial class SessionViewModel : ObservableObject
 
     public void Hide()
     {
-        Tracing.TraceInformation("Hiding windows.");
+        Log.TraceInformation("Hiding windows.");
 
         // Hide the session detail toolbar window, if it is available.
         if (App.ToolbarWindow != null && App.ToolbarWindow.Visible)

@@ -1,5 +1,3 @@
-using ObrotroFileTransferControl;
-using ObrotroFileTransferControl.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.UI.Xaml;
@@ -194,7 +192,7 @@ namespace Obrotro.EngineUI.App
         {
             return mode switch
             {
-                Obrotro.Settings.Library.FullscreenMode.Fullscreen => ResourceHelper.GetString(fullscreenKey),
+                Obrotro.Settings.Library.FullscreenMode.FullScreen => ResourceHelper.GetString(fullscreenKey),
                 _ => ResourceHelper.GetString(extendKey),
             };
         }
@@ -203,7 +201,7 @@ namespace Obrotro.EngineUI.App
         {
             return mode switch
             {
-                Obrotro.Settings.Library.FullscreenMode.Fullscreen => new Uri($"ms-appx:///Assets/Images/fullscreen.svg"),
+                Obrotro.Settings.Library.FullscreenMode.FullScreen => new Uri($"ms-appx:///Assets/Images/fullscreen.svg"),
                 _ => new Uri($"ms-appx:///Assets/Images/extend.svg"),
             };
         }

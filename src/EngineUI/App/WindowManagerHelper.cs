@@ -55,6 +55,23 @@ namespace Obrotro.EngineUI.App
         }
 
         /// <summary>
+        /// Rewrites a pending position (WM_WINDOWPOSCHANGING) so that window lands directly above
+        /// hWndReference: after the window now just above the reference, or at the top when there
+        /// is none. When window itself is that window, it stays where it is.
+        /// </summary>
+        public static unsafe void MoveWindowAbove(Window window, HWND hWndReference, WINDOWPOS* windowPos)
+        {
+            HWND hWnd = new(WinUIEx.WindowExtensions.GetWindowHandle(window));
+
+            HWND insertAfter = Windows.Win32.PInvoke.GetWindow(hWndReference, GET_WINDOW_CMD.GW_HWNDPREV);
+            if (insertAfter == hWnd)
+                insertAfter = Windows.Win32.PInvoke.GetWindow(hWnd, GET_WINDOW_CMD.GW_HWNDPREV);
+
+            windowPos->hwndInsertAfter = insertAfter.IsNull ? Windows.Win32.PInvoke.HWND_TOP : insertAfter;
+            windowPos->flags &= ~SET_WINDOW_POS_FLAGS.SWP_NOZORDER;
+        }
+
+        /// <summary>
         /// Not to be confused with WindowsXamlManager.WindowStateChanged.
         /// This event is triggered when clicking on the taskbar, not when closing the program.
         /// It is also unlikely that we'll see WindowActivationState.Deactivated when closing the app,
@@ -98,15 +115,15 @@ namespace Obrotro.EngineUI.App
             bool isPreferencesChanged = sender == sessionViewModel && e.PropertyName == nameof(SessionViewModel.IsPreferencesDialogActive);
             // The session view model is read from App and dereferenced without a null check, so
             // this must not run before App.SessionViewModel is set.
-            bool isMCLChanged = sender == sessionViewModel.MultiMonitorCustomLayout && e.PropertyName == nameof(MultiMonitorCustomLayoutManager.IsActive);
+            bool isMCLChanged = sender == sessionViewModel.MultiMonitorCustomLayout && e.PropertyName == nameof(MultiMonitorCustomLayoutViewModel.IsActive);
             bool isMPNChanged = sender == sessionViewModel.MultiMonitorPopupNotification && e.PropertyName == nameof(MultiMonitorPopupNotificationViewModel.IsActive);
             if (!isMCLChanged && !isMPNChanged && !isPreferencesChanged)
                 return;
 
             if (isPreferencesChanged)
             {
-                var action = sessionViewModel.IsPreferencesDialogActive ? WindowMessageType.PreferencesShow : WindowMessageType.PreferencesHide;
-                WindowMessageComm.SendMessage(App.SessionWindowHandle, action);
+                var action = sessionViewModel.IsPreferencesDialogActive ? WindowMessageType.UI2ENG_PreferencesShown : WindowMessageType.UI2ENG_PreferencesClosed;
+                WindowMessageComm.SendMessage(App.SessionWindowHandle, action, 0, 0);
             }
 
             // The popup notification is disabled while preferences are open. The custom layout is

@@ -1,5 +1,3 @@
-namespace Windows.Win32;
-
 using System;
 using System.CodeDom.Compiler;
 using System.Drawing;
@@ -10,9 +8,13 @@ using Windows.Win32.Graphics.Dwm;
 using Windows.Win32.Graphics.Gdi;
 using Windows.Win32.System.Registry;
 using Windows.Win32.System.Threading;
+using Windows.Win32.System.WinRT;
 using Windows.Win32.UI.Accessibility;
 using Windows.Win32.UI.Input.KeyboardAndMouse;
+using Windows.Win32.UI.Shell;
 using Windows.Win32.UI.WindowsAndMessaging;
+
+namespace Windows.Win32;
 
 [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.183+73e6125f79.RR")]
 internal static class PInvoke
@@ -30,12 +32,14 @@ internal static class PInvoke
 	internal const uint SC_MAXIMIZE = 0x0000F030;
 	internal const uint SC_MINIMIZE = 0x0000F020;
 	internal const uint SC_RESTORE = 0x0000F120;
+	internal const uint WM_CLOSE = 0x00000010;
 	internal const uint WM_KEYDOWN = 0x00000100;
 	internal const uint WM_KEYUP = 0x00000101;
 	internal const uint WM_SYSCOMMAND = 0x00000112;
 	internal const uint WM_POWERBROADCAST = 0x00000218;
 	internal const uint WM_WINDOWPOSCHANGING = 0x00000046;
 	internal const uint WINEVENT_OUTOFCONTEXT = 0x00000000;
+	internal static readonly HWND HWND_TOPMOST = (HWND)(-1);
 	[DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
 	[DllImport("ADVAPI32.dll", EntryPoint = "RegCloseKey", ExactSpelling = true)]
 	[SupportedOSPlatform("windows5.0")]
@@ -441,4 +445,54 @@ internal static class PInvoke
 				hmodWinEventProc.DangerousRelease();
 		}
 	}
+	[SupportedOSPlatform("windows5.0")]
+	internal static unsafe uint GetWindowThreadProcessId(HWND hWnd, out uint lpdwProcessId)
+	{
+		fixed (uint* __lpdwProcessId_OrNull = &lpdwProcessId)
+		{
+			uint __result = GetWindowThreadProcessId(hWnd, __lpdwProcessId_OrNull);
+			return __result;
+		}
+	}
+	[DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+	[DllImport("USER32.dll", EntryPoint = "SetWindowLongPtrW", ExactSpelling = true, SetLastError = true)]
+	[SupportedOSPlatform("windows5.0")]
+	internal static extern nint SetWindowLongPtr(HWND hWnd, WINDOW_LONG_PTR_INDEX nIndex, nint dwNewLong);
+	[DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+	[DllImport("USER32.dll", EntryPoint = "GetDpiForWindow", ExactSpelling = true)]
+	[SupportedOSPlatform("windows10.0.14393")]
+	internal static extern uint GetDpiForWindow(HWND hwnd);
+	[DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+	[DllImport("COMCTL32.dll", EntryPoint = "SetWindowSubclass", ExactSpelling = true)]
+	[SupportedOSPlatform("windows5.1.2600")]
+	internal static extern BOOL SetWindowSubclass(HWND hWnd, [MarshalAs(UnmanagedType.FunctionPtr)] SUBCLASSPROC pfnSubclass, nuint uIdSubclass, nuint dwRefData);
+	[DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+	[DllImport("COMCTL32.dll", EntryPoint = "DefSubclassProc", ExactSpelling = true)]
+	[SupportedOSPlatform("windows5.1.2600")]
+	internal static extern LRESULT DefSubclassProc(HWND hWnd, uint uMsg, WPARAM wParam, LPARAM lParam);
+	[DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+	[DllImport("CoreMessaging.dll", EntryPoint = "CreateDispatcherQueueController", ExactSpelling = true)]
+	[SupportedOSPlatform("windows10.0.16299")]
+	internal static extern unsafe HRESULT CreateDispatcherQueueController(DispatcherQueueOptions options, nint* dispatcherQueueController);
+	internal static readonly HWND HWND_TOP = (HWND)0;
+	[DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+	[DllImport("USER32.dll", EntryPoint = "EnumDisplayMonitors", ExactSpelling = true)]
+	[SupportedOSPlatform("windows5.0")]
+	internal static extern unsafe BOOL EnumDisplayMonitors(HDC hdc, [Optional] RECT* lprcClip, [MarshalAs(UnmanagedType.FunctionPtr)] MONITORENUMPROC lpfnEnum, LPARAM dwData);
+	[DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+	[DllImport("USER32.dll", EntryPoint = "MonitorFromPoint", ExactSpelling = true)]
+	[SupportedOSPlatform("windows5.0")]
+	internal static extern HMONITOR MonitorFromPoint(Point pt, MONITOR_FROM_FLAGS dwFlags);
+	[DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+	[DllImport("SHCORE.dll", EntryPoint = "GetDpiForMonitor", ExactSpelling = true)]
+	[SupportedOSPlatform("windows8.1")]
+	internal static extern unsafe HRESULT GetDpiForMonitor(HMONITOR hmonitor, global::Windows.Win32.UI.HiDpi.MONITOR_DPI_TYPE dpiType, uint* dpiX, uint* dpiY);
+	[DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+	[DllImport("CFGMGR32.dll", EntryPoint = "CM_Register_Notification", ExactSpelling = true)]
+	[SupportedOSPlatform("windows8.0")]
+	internal static extern unsafe global::Windows.Win32.Devices.DeviceAndDriverInstallation.CONFIGRET CM_Register_Notification(global::Windows.Win32.Devices.DeviceAndDriverInstallation.CM_NOTIFY_FILTER* pFilter, [Optional] void* pContext, [MarshalAs(UnmanagedType.FunctionPtr)] global::Windows.Win32.Devices.DeviceAndDriverInstallation.PCM_NOTIFY_CALLBACK pCallback, global::Windows.Win32.Devices.DeviceAndDriverInstallation.HCMNOTIFICATION* pNotifyContext);
+	[DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+	[DllImport("CFGMGR32.dll", EntryPoint = "CM_Unregister_Notification", ExactSpelling = true)]
+	[SupportedOSPlatform("windows8.0")]
+	internal static extern global::Windows.Win32.Devices.DeviceAndDriverInstallation.CONFIGRET CM_Unregister_Notification(global::Windows.Win32.Devices.DeviceAndDriverInstallation.HCMNOTIFICATION NotifyContext);
 }
