@@ -7,7 +7,6 @@ namespace Obrotro.Utility
     /// </summary>
     public class DisplayChangedEventArgs : EventArgs
     {
-        public DisplayChangedEventArgs() { }
         public DisplayChangedEventArgs(int oldDisplayCount, int newDisplayCount)
         {
             OldDisplayCount = oldDisplayCount;
