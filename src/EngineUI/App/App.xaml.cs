@@ -4,6 +4,7 @@ using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
 using Obrotro.Settings.Library;
 using Obrotro.Utility;
+using Windows.Win32;
 using Windows.Win32.Foundation;
 
 namespace Obrotro.EngineUI.App;
@@ -80,6 +81,15 @@ public partial class App : Application
 
         // The constructor creates the comm window, Initialize the toolbar window.
         SessionViewModel = new SessionViewModel();
+        // The engine reports the session's place only after UI2ENG_Started: start from the session
+        // window's rectangle, so the toolbar's first placement and the later moves have real values.
+        if (PInvoke.GetWindowRect(SessionWindowHandle, out RECT rect))
+        {
+            SessionViewModel.X = rect.left;
+            SessionViewModel.Y = rect.top;
+            SessionViewModel.Width = rect.right - rect.left;
+            SessionViewModel.Height = rect.bottom - rect.top;
+        }
         SessionViewModel.Initialize();
 
         WindowMessageComm.PostMessage(SessionWindowHandle, WindowMessageType.UI2ENG_Started, (nuint)CommWindow.Handle, 0);

@@ -194,8 +194,8 @@ internal partial class SessionViewModel : ObservableObject
         
         Log.TraceVerbose("Session window moved to position: ({0}, {1})", x, y);
         // The deltas are taken before X and Y are overwritten, so the toolbar keeps its offset
-        // from the session. While X or Y is still NaN, the delta is NaN and so is the toolbar
-        // position.
+        // from the session. X and Y start as the session window's place (App.OnLaunched), so the
+        // first delta is not NaN.
         var deltaX = x - X;
         var deltaY = y - Y;
 
