@@ -155,11 +155,13 @@ internal partial class SessionViewModel : ObservableObject
 
         // Delete the multi-monitor custom layout windows.
         MultiMonitorPopupNotification?.Close();
+        // Both are closed before either is cleared: closing one reaches
+        // WindowManagerHelper.OnViewModelPropertyChanged, which reads the other.
+        MultiMonitorCustomLayout?.Close();
         // Each child is closed and then set to null, so the null-conditional calls in Move, Resize
         // and repeated Close calls skip it.
         MultiMonitorPopupNotification = null;
         
-        MultiMonitorCustomLayout?.Close();
         MultiMonitorCustomLayout = null;
 
         // Delete the toolbar.
