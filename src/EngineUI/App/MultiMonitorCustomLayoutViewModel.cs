@@ -199,7 +199,11 @@ namespace Obrotro.EngineUI.App
                 WindowMessageComm.PostMessage(App.SessionWindowHandle, WindowMessageType.UI2ENG_Maximize, (UIntPtr)2, (IntPtr)layoutMask);
 
                 if (App.PerDesktopSettings != null)
+                {
                     App.PerDesktopSettings.FullscreenMode = Obrotro.Settings.Library.FullscreenMode.CustomLayout;
+                    // Saved, so the window reopens with it and ApplyLayout() applies it again.
+                    App.PerDesktopSettings.MultiMonitorCustomLayout = layout;
+                }
 
                 Session.Toolbar.UpdateMultiMonitorOptions();
                 Session.Toolbar.UpdateFullscreenRestoreButtons(true);
