@@ -8,7 +8,9 @@
  * seconds, metrics measured on this machine: round trip = time of a SendMessageTimeout to the
  * session window, CPU (GetSystemTimes), memory (GlobalMemoryStatusEx) and disk
  * (GetDiskFreeSpaceEx, the current directory's disk), each scored by fixed thresholds; the overall
- * score is the worst of them. The reports are kept for CCMGetConnectionStrengthReports.
+ * score is the worst of them. The reports are kept for CCMGetConnectionStrengthReports. When that
+ * round trip fails (the session window is hung or gone) it reports CGPDisconnect, and CGPReconnect
+ * when the window answers again.
  */
 #define WIN32_LEAN_AND_MEAN
 #include <windows.h>
@@ -27,10 +29,10 @@
 enum { POOR = 1, FAIR = 2, GOOD = 3, EXCELLENT = 4, UNKNOWN = 5 };
 enum { M_RTT = 1, M_CPU = 16, M_MEMORY = 32, M_DISK = 64 };
 
-typedef enum { StateConnected = 7 } CCMSessionStateEventId;
+typedef enum { StateConnected = 0x07, StateCGPDisconnect = 0x13, StateCGPReconnect = 0x14 } CCMSessionStateEventId;
 
 typedef struct { /* CCM_CONNECTION_STRENGTH_METRICS (sequential layout) */
-    const char *ClientVersion, *RemoteHostName, *RemoteOs, *RemoteHostVersion, *TransportProtocol, *GatewayName, *ClientIp;
+    char *ClientVersion, *RemoteHostName, *RemoteOs, *RemoteHostVersion, *TransportProtocol, *GatewayName, *ClientIp;
     uint32_t Score, ContributingMetrics, DisplayedMetrics;
     uint64_t RoundTripTimeInMilliseconds; uint32_t RoundTripTimeScore;
     uint64_t EstimatedBandwidthInBitsPerSecond; uint32_t EstimatedBandwidthStrengthScore;
@@ -68,6 +70,7 @@ static char clientVersion[128], hostName[MAX_COMPUTERNAME_LENGTH + 1];
 static MetricsCallback metricsCallback; static void *metricsContext;
 static StateCallback stateCallback; static void *stateContext;
 static LONG reportConnected, snoozed;
+static BOOL disconnected; /* the worker's last reported state */
 static HANDLE worker, stopEvent;
 static CCM_CONNECTION_STRENGTH_METRICS_REPORT reports[MAX_REPORTS];
 static size_t reportCount, reportNext;
@@ -79,6 +82,18 @@ static uint32_t Score(uint64_t value, uint64_t good, uint64_t fair, uint64_t poo
 
 static uint64_t Ticks(FILETIME t) { return ((uint64_t)t.dwHighDateTime << 32) | t.dwLowDateTime; }
 
+/* The app declares the metrics "ref" with LPStr strings: on return its marshaler has freed the strings
+   it was given with CoTaskMemFree and put its own copies in their place. So each string is a
+   CoTaskMemAlloc'd copy, and the caller frees what the struct holds after the callback. */
+static char *Copy(const char *text)
+{
+    size_t size = strlen(text) + 1;
+    char *copy = CoTaskMemAlloc(size);
+    if (copy)
+        memcpy(copy, text, size);
+    return copy;
+}
+
 static DWORD WINAPI Worker(void *unused)
 {
     FILETIME idle, kernel, user;
@@ -86,7 +101,9 @@ static DWORD WINAPI Worker(void *unused)
     (void)unused;
     do
     {
-        CCM_CONNECTION_STRENGTH_METRICS m = { clientVersion, hostName, "", "", "", "", "" };
+        CCM_CONNECTION_STRENGTH_METRICS m = { 0 };
+        char **strings[] = { &m.ClientVersion, &m.RemoteHostName, &m.RemoteOs, &m.RemoteHostVersion, &m.TransportProtocol, &m.GatewayName, &m.ClientIp };
+        const char *values[] = { clientVersion, hostName, "", "", "", "", "" };
         CCM_CONNECTION_STRENGTH_METRICS_REPORT r = { 0 };
         MEMORYSTATUSEX memory = { sizeof memory };
         ULARGE_INTEGER available, total, free;
@@ -95,18 +112,28 @@ static DWORD WINAPI Worker(void *unused)
         RECT client;
         FILETIME now;
         uint32_t worst = UNKNOWN;
+        BOOL answered;
+        size_t i;
+
+        QueryPerformanceFrequency(&frequency);
+        QueryPerformanceCounter(&start);
+        answered = sessionWindow && SendMessageTimeoutW(sessionWindow, WM_NULL, 0, 0, SMTO_ABORTIFHUNG, 5000, &result);
+        QueryPerformanceCounter(&end);
 
         if (InterlockedExchange(&reportConnected, 0) && stateCallback)
             stateCallback(stateContext, session, StateConnected);
+        /* Each change of the round trip's answer, once: CGPDisconnect when it fails, CGPReconnect when it is back. */
+        if (sessionWindow && stateCallback && answered == disconnected)
+        {
+            disconnected = !answered;
+            stateCallback(stateContext, session, disconnected ? StateCGPDisconnect : StateCGPReconnect);
+        }
         if (!metricsCallback)
             continue;
 
         m.DisplayedMetrics = M_CPU | M_MEMORY | M_DISK;
-        QueryPerformanceFrequency(&frequency);
-        QueryPerformanceCounter(&start);
-        if (sessionWindow && SendMessageTimeoutW(sessionWindow, WM_NULL, 0, 0, SMTO_ABORTIFHUNG, 5000, &result))
+        if (answered)
         {
-            QueryPerformanceCounter(&end);
             m.RoundTripTimeInMilliseconds = (uint64_t)(end.QuadPart - start.QuadPart) * 1000 / frequency.QuadPart;
             m.RoundTripTimeScore = Score(m.RoundTripTimeInMilliseconds, 100, 200, 300);
             m.DisplayedMetrics |= M_RTT;
@@ -159,7 +186,11 @@ static DWORD WINAPI Worker(void *unused)
             reportCount++;
         ReleaseSRWLockExclusive(&lock);
 
+        for (i = 0; i < sizeof strings / sizeof *strings; i++)
+            *strings[i] = Copy(values[i]);
         metricsCallback(metricsContext, session, &m);
+        for (i = 0; i < sizeof strings / sizeof *strings; i++)
+            CoTaskMemFree(*strings[i]);
     } while (WaitForSingleObject(stopEvent, INTERVAL_MS) == WAIT_TIMEOUT);
     return 0;
 }
