@@ -9,8 +9,8 @@
  * session window, CPU (GetSystemTimes), memory (GlobalMemoryStatusEx) and disk
  * (GetDiskFreeSpaceEx, the current directory's disk), each scored by fixed thresholds; the overall
  * score is the worst of them. The reports are kept for CCMGetConnectionStrengthReports. When that
- * round trip fails (the session window is hung or gone) it reports CGPDisconnect, and CGPReconnect
- * when the window answers again.
+ * round trip fails (the session window is hung or gone) it reports CGPDisconnect and sends no
+ * metrics; when the window answers again it reports CGPReconnect and the metrics resume.
  */
 #define WIN32_LEAN_AND_MEAN
 #include <windows.h>
@@ -128,7 +128,8 @@ static DWORD WINAPI Worker(void *unused)
             disconnected = !answered;
             stateCallback(stateContext, session, disconnected ? StateCGPDisconnect : StateCGPReconnect);
         }
-        if (!metricsCallback)
+        /* A disconnected session sends no metrics: none until the window answers again. */
+        if (!metricsCallback || disconnected)
             continue;
 
         m.DisplayedMetrics = M_CPU | M_MEMORY | M_DISK;
