@@ -130,11 +130,11 @@ internal partial class SessionViewModel : ObservableObject
 
     private void DesktopSettings_DesktopModeChanged(object sender, SettingsChangedEventArgs<DesktopMode> args)
     {
-        // This handler only traces the change. It reads the old value from the view model and does
-        // not apply the new one.
+        // The old value is read from the view model before the new one is applied to it.
         DesktopMode from = this.DesktopMode;
         DesktopMode to = args.Value;
         Log.TraceInformation("The settings event DesktopMode has fired: [OldValue: {0}, NewValue: {1}]", from, to);
+        this.DesktopMode = to;
     }
 
     private void SessionViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
@@ -152,6 +152,11 @@ internal partial class SessionViewModel : ObservableObject
         // The session watcher is stopped first, before any windows are torn down.
         SessionWatcher.Stop();
         Log.TraceInformation("Destroying windows.");
+
+        if (App.DesktopSettings != null)
+        {
+            App.DesktopSettings.DesktopModeChanged -= DesktopSettings_DesktopModeChanged;
+        }
 
         // Delete the multi-monitor custom layout windows.
         MultiMonitorPopupNotification?.Close();
