@@ -411,7 +411,7 @@ namespace Obrotro.EngineUI.App
             //only ignore the event if:
             //1. current point is not on the pin toolbar button (origin around 0,0)
             //2. the new position (adjusted) is not around the pin toolbar button
-            return bounds.Contains(position.Value) && !contains;
+            return !bounds.Contains(position.Value) && !contains;
         }
 
         /// <summary>
