@@ -30,8 +30,10 @@ namespace Obrotro.EngineUI.App
         protected virtual void Dispose(bool disposing)
         {
             // The guard makes Dispose idempotent. The hooks are unhooked before the delegate
-            // handle is freed, so no callback arrives for a collected delegate.
-            if (!_disposed)
+            // handle is freed, so no callback arrives for a collected delegate. Only the thread
+            // that set the hooks can unhook them, so the finalizer leaves both, and the delegate
+            // they call, in place.
+            if (!_disposed && disposing)
             {
                 PInvoke.UnhookWinEvent(_hookForeground);
                 _hookForeground = HWINEVENTHOOK.Null;
