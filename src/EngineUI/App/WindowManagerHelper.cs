@@ -47,10 +47,8 @@ namespace Obrotro.EngineUI.App
             HWND prevWindow = Windows.Win32.PInvoke.GetWindow(hWndAbove, Windows.Win32.UI.WindowsAndMessaging.GET_WINDOW_CMD.GW_HWNDNEXT);
             if (prevWindow != hWnd)
             {
-                // With no window below windowAbove, inserting after windowAbove itself still puts
-                // hWnd just under it.
-                HWND insertAfter = prevWindow.IsNull ? hWndAbove : prevWindow;
-                SetWindowZOrder(hWnd, insertAfter);
+                // Inserting after windowAbove itself puts hWnd just under it.
+                SetWindowZOrder(hWnd, hWndAbove);
             }
         }
 
