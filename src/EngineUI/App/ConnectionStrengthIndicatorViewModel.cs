@@ -42,7 +42,7 @@ namespace Obrotro.EngineUI.App
         private DateTime timestamp;
 
         [ObservableProperty]
-        private ulong _roundTripTime;
+        private ulong? _roundTripTime;
 
         [ObservableProperty]
         private ConnectionStrengthScore _roundTripScore;
@@ -63,7 +63,7 @@ namespace Obrotro.EngineUI.App
         private string _localOs;
 
         [ObservableProperty]
-        private ulong _bandwidth;
+        private ulong? _bandwidth;
 
         [ObservableProperty]
         private string _bandwidthScoreString;
@@ -180,7 +180,7 @@ namespace Obrotro.EngineUI.App
 
         DateTime sessionStart = DateTime.Now;
 
-        sbyte signalStrength;
+        sbyte? signalStrength;
 
         uint sessionId;
 
@@ -378,6 +378,8 @@ namespace Obrotro.EngineUI.App
                     }
                     else
                     {
+                        // Forgetting the value lets it show again when the metric returns unchanged.
+                        model.RoundTripTime = null;
                         model.RoundTripScoreString = string.Format("{0}(N/A)", model.ConvertScoreToStatusString(ConnectionStrengthScore.Unknown));
                     }
 
@@ -398,6 +400,7 @@ namespace Obrotro.EngineUI.App
                     }
                     else
                     {
+                        model.Bandwidth = null;
                         model.BandwidthScoreString = string.Format("{0}(N/A)", model.ConvertScoreToStatusString(ConnectionStrengthScore.Unknown));
                     }
 
@@ -425,6 +428,7 @@ namespace Obrotro.EngineUI.App
                     }
                     else
                     {
+                        model.signalStrength = null;
                         model.SignalStrengthScoreString = string.Format("{0}(N/A)", model.ConvertScoreToStatusString(ConnectionStrengthScore.Unknown));
                         model.SignalStrengthVisibility = Microsoft.UI.Xaml.Visibility.Collapsed;
                     }
@@ -544,11 +548,14 @@ namespace Obrotro.EngineUI.App
         }
 
         /// <summary>
-        /// Static native callback for session state changes. The reconnected case returns early
-        /// when there is no model. The toolbar calls use null-conditional access.
+        /// Static native callback for session state changes. Events for other sessions, or with no
+        /// model, are ignored. The toolbar calls use null-conditional access.
         /// </summary>
         internal static void OnSessionStateEvents(IntPtr context, uint ccmSessionId, CCMSessionStateEventId eventID)
         {
+            if (ccmSessionId != App.SessionViewModel?.ConnectionStrengthIndicator?.sessionId)
+                return;
+
             if (eventID == CCMSessionStateEventId.ACRReconnected)
             {
                 ConnectionStrengthIndicatorViewModel model = App.SessionViewModel?.ConnectionStrengthIndicator;
