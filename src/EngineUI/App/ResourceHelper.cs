@@ -8,5 +8,5 @@ internal static class ResourceHelper
     /// <summary>
     /// Returns null when the resource key is not in the main map.
     /// </summary>
-    public static string? GetString(string resource) => _ResourceManager.MainResourceMap.GetValue(resource)?.ValueAsString;
+    public static string? GetString(string resource) => _ResourceManager.MainResourceMap.TryGetValue(resource)?.ValueAsString;
 }
