@@ -44,7 +44,8 @@ internal static class SessionWatcher
     private static bool _Enabled = true;
 
     /// <summary>
-    /// Polls every 5 seconds on a background loop started when the class is first used.
+    /// Polls every 5 seconds on a background loop started when the class is first used. Stop
+    /// pauses the polling until the next Reset.
     /// </summary>
     static SessionWatcher()
     {
@@ -57,7 +58,7 @@ internal static class SessionWatcher
             do
             {
                 // TryEnter skips a cycle while Reset holds the lock rather than waiting for it.
-                if (Monitor.TryEnter(_Lock))
+                if (_Enabled && Monitor.TryEnter(_Lock))
                 {
                     try
                     {
@@ -74,11 +75,10 @@ internal static class SessionWatcher
                 }
 
                 Thread.Sleep(TimeSpan.FromSeconds(5));
-            } while (_Enabled);
-
-            Log.TraceInformation("Stopped checking for new sessions.");
+            } while (true);
         });
         
+        thread.IsBackground = true;
         thread.Start();
     }
     
@@ -90,15 +90,16 @@ internal static class SessionWatcher
     }
 
     /// <summary>
-    /// Clearing first makes every open viewer window count as newly added and raises the change
-    /// event.
+    /// Starting from an empty list makes every open viewer window count as newly added and raises
+    /// the change event. A stopped watcher polls again from here on.
     /// </summary>
     public static void Reset()
     {
         Monitor.Enter(_Lock);
         try
         {
-            CurrentSessions.Clear();
+            _Enabled = true;
+            CurrentSessions = new();
             UpdateSessionList();
         }
         finally
