@@ -163,13 +163,11 @@ internal static partial class KeyboardHelper
                 // ended and started again hidden; later calls send a close command instead.
                 if (FirstTimeShowingVirtualKeyboard)
                 {
-                    uint threadId;
-                    // The value stored in threadId is the process id that GetWindowThreadProcessId
-                    // returns through its out parameter, so OpenProcess receives a process id.
-                    PInvoke.GetWindowThreadProcessId(keyboardHwnd, out threadId);
+                    uint processId;
+                    PInvoke.GetWindowThreadProcessId(keyboardHwnd, out processId);
                     HANDLE handle =
                         PInvoke.OpenProcess(PROCESS_ACCESS_RIGHTS.PROCESS_TERMINATE,
-                            (BOOL)false, threadId);
+                            (BOOL)false, processId);
                     if(!(handle == IntPtr.Zero))
                     {
                         PInvoke.TerminateProcess(handle, 0);

@@ -44,8 +44,8 @@ namespace Obrotro.EngineUI.App
 
             HWND hWndAbove = new(WinUIEx.WindowExtensions.GetWindowHandle(windowAbove));
 
-            HWND prevWindow = Windows.Win32.PInvoke.GetWindow(hWndAbove, Windows.Win32.UI.WindowsAndMessaging.GET_WINDOW_CMD.GW_HWNDNEXT);
-            if (prevWindow != hWnd)
+            HWND nextWindow = Windows.Win32.PInvoke.GetWindow(hWndAbove, Windows.Win32.UI.WindowsAndMessaging.GET_WINDOW_CMD.GW_HWNDNEXT);
+            if (nextWindow != hWnd)
             {
                 // Inserting after windowAbove itself puts hWnd just under it.
                 SetWindowZOrder(hWnd, hWndAbove);
