@@ -390,7 +390,7 @@ namespace Obrotro.EngineUI.App
                         ulong bandwidth = metrics.EstimatedBandwidthInBitsPerSecond / (1000 * 1000);
                         if (model.Bandwidth != bandwidth)
                         {
-                            model.Bandwidth = metrics.EstimatedBandwidthInBitsPerSecond / (1000 * 1000); // Mbits / second
+                            model.Bandwidth = bandwidth; // Mbits / second
                             model.BandwidthScore = metrics.EstimatedBandwidthStrengthScore;
                             model.BandwidthScoreString = string.Format("{0}({1})", model.ConvertScoreToStatusString(metrics.EstimatedBandwidthStrengthScore), model.Bandwidth);
                         }
@@ -633,7 +633,7 @@ namespace Obrotro.EngineUI.App
         /// </summary>
         public static string TimePointToDateTime(long timePointTicks)
         {
-            var zeroTimePointTicks = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
+            var zeroTimePointTicks = DateTime.UnixEpoch.Ticks;
             var dateTimeTicks = timePointTicks + zeroTimePointTicks;
             var dateTime = new DateTime(dateTimeTicks, DateTimeKind.Utc);
             dateTime = dateTime.ToLocalTime();
@@ -774,9 +774,8 @@ namespace Obrotro.EngineUI.App
             // A WinUI 3 desktop app must tie the picker to a window handle before showing it.
             InitializeWithWindow.Initialize(savePicker, windowHandle);
             savePicker.SuggestedStartLocation = PickerLocationId.Downloads;
-            DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             // Whole seconds since 1970-01-01 UTC. The value is cast to int.
-            var timeStamp = (int)(DateTime.UtcNow - UnixEpoch).TotalSeconds;
+            var timeStamp = (int)(DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds;
             savePicker.FileTypeChoices.Add("Plain Text", [".txt"]);
             savePicker.SuggestedFileName = "Obrotro_CSI_" + this.TransactionId + "_" + timeStamp.ToString() + ".txt";
 

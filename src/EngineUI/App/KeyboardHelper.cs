@@ -128,13 +128,12 @@ internal static partial class KeyboardHelper
     }
 
     /// <summary>
-    /// The low byte of SM_DIGITIZER holds the input digitizer capability flags; any flag set counts
-    /// as support.
+    /// Any of the touch or pen flags of SM_DIGITIZER counts as support.
     /// </summary>
     public static bool IsVirtualKeyboardSupported()
     {
         int digitizerValue = PInvoke.GetSystemMetrics(SYSTEM_METRICS_INDEX.SM_DIGITIZER);
-        return (digitizerValue & 0x0f) != 0;
+        return (digitizerValue & (PInvoke.NID_INTEGRATED_TOUCH | PInvoke.NID_EXTERNAL_TOUCH | PInvoke.NID_INTEGRATED_PEN | PInvoke.NID_EXTERNAL_PEN)) != 0;
     }
     
     /// <summary>
@@ -183,7 +182,7 @@ internal static partial class KeyboardHelper
                 else
                 {
                     //lint !e835 -Unwanted shift amount
-                    PInvoke.PostMessage(keyboardHwnd, PInvoke.WM_SYSCOMMAND, 0xF060, IntPtr.Zero); 
+                    PInvoke.PostMessage(keyboardHwnd, PInvoke.WM_SYSCOMMAND, PInvoke.SC_CLOSE, IntPtr.Zero); 
                 }
             }
             else

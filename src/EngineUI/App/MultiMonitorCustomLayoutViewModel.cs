@@ -196,7 +196,7 @@ namespace Obrotro.EngineUI.App
             // toolbar collapses.
             Session.Toolbar.CollapseAndExecute(() =>
             {
-                WindowMessageComm.PostMessage(App.SessionWindowHandle, WindowMessageType.UI2ENG_Maximize, (UIntPtr)2, (IntPtr)layoutMask);
+                WindowMessageComm.PostMessage(App.SessionWindowHandle, WindowMessageType.UI2ENG_Maximize, (nuint)FullscreenMode.CustomLayout, (IntPtr)layoutMask);
 
                 if (App.PerDesktopSettings != null)
                 {

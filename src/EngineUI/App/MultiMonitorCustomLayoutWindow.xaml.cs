@@ -12,8 +12,6 @@ namespace Obrotro.EngineUI.App
 {
     internal sealed partial class MultiMonitorCustomLayoutWindow : Window
     {
-        private const uint WM_WINDOWPOSCHANGING = 0x0046;
-
         public readonly WindowManager Manager;
         public readonly MultiMonitorCustomLayoutViewModel ViewModel;
         private double _rasterizationScale;
@@ -48,7 +46,7 @@ namespace Obrotro.EngineUI.App
         {
             // Adjusting the position request before it is applied keeps this window stacked above
             // the toolbar on every move or z-order change, not only on activation.
-            if (e.Message.MessageId == WM_WINDOWPOSCHANGING)
+            if (e.Message.MessageId == Windows.Win32.PInvoke.WM_WINDOWPOSCHANGING)
             {
                 WINDOWPOS* info = (WINDOWPOS*)e.Message.LParam;
                 var toolbarHandle = new HWND(App.ToolbarWindow!.GetWindowHandle());

@@ -102,7 +102,7 @@ namespace Obrotro.EngineUI.App
         /// <returns>
         /// The CCMSubscribeConnectionStrengthIndicatorMetricsEvents function return value is a CCMResult value.
         /// </returns>
-        [DllImport("CCMSDK.dll", CallingConvention = CallingConvention.StdCall)]
+        [DllImport(CCMSDK, CallingConvention = CallingConvention.StdCall)]
         public static extern CCMResult CCMSubscribeConnectionStrengthIndicatorMetricsEvents(CCMConnectionStrengthIndicatorMetricsEventCallbackFP fp, IntPtr pContext);
 
         /// <summary>

@@ -17,9 +17,9 @@ namespace Obrotro.EngineUI.App
             // The delegate is pinned with a GCHandle so it stays alive while native code can still
             // call it.
             _gchProcDelegate = GCHandle.Alloc(_eventProc);
-            _hookForeground = PInvoke.SetWinEventHook(PInvoke.EVENT_SYSTEM_FOREGROUND, PInvoke.EVENT_SYSTEM_FOREGROUND, HMODULE.Null, _eventProc, 0, 0, 0);
+            _hookForeground = PInvoke.SetWinEventHook(PInvoke.EVENT_SYSTEM_FOREGROUND, PInvoke.EVENT_SYSTEM_FOREGROUND, HMODULE.Null, _eventProc, 0, 0, PInvoke.WINEVENT_OUTOFCONTEXT);
             // Process and thread ids of 0 hook events from all processes and threads.
-            _hookReorder = PInvoke.SetWinEventHook(PInvoke.EVENT_OBJECT_REORDER, PInvoke.EVENT_OBJECT_REORDER, HMODULE.Null, _eventProc, 0, 0, 0);
+            _hookReorder = PInvoke.SetWinEventHook(PInvoke.EVENT_OBJECT_REORDER, PInvoke.EVENT_OBJECT_REORDER, HMODULE.Null, _eventProc, 0, 0, PInvoke.WINEVENT_OUTOFCONTEXT);
         }
         public void Dispose()
         {
