@@ -224,8 +224,7 @@ namespace Obrotro.EngineUI.App
         {
             try
             {
-                string value = NativeMethods.BrandingFormatString("%WINDOWS_LONG%");
-                return value;
+                return NativeMethods.BrandingFormatString("%WINDOWS_LONG%");
             }
             catch (Exception ex)
             {
@@ -609,7 +608,7 @@ namespace Obrotro.EngineUI.App
             try
             {
                 ResourceManager resourceManager = new ResourceManager();
-                string strMessage = score switch
+                return score switch
                 {
                     ConnectionStrengthScore.Excellent => resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/status_excellent/Text").ValueAsString,
                     ConnectionStrengthScore.Good => resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/status_good/Text").ValueAsString,
@@ -617,8 +616,6 @@ namespace Obrotro.EngineUI.App
                     ConnectionStrengthScore.Poor => resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/status_poor/Text").ValueAsString,
                     _ => resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/status_unknown/Text").ValueAsString,
                 };
-
-                return strMessage;
             }
             catch (Exception ex)
             {
@@ -729,8 +726,7 @@ namespace Obrotro.EngineUI.App
 				historyData[i] = Marshal.PtrToStructure<CCM_CONNECTION_STRENGTH_METRICS_REPORT>(pReport);
 				pReport = IntPtr.Add(pReport, CCM_REPORT_SIZE);
                 MyTraceModuleInstaller.TraceModule.TraceInformation("score: {0}", historyData[i].diskUtilization);
-                string item = GetReportString(historyData[i]);
-                result += item.ToString();
+                result += GetReportString(historyData[i]);
 			}
             // The native buffer is released here with the COM task allocator. On the failure path
             // above it is not touched.
@@ -789,7 +785,7 @@ namespace Obrotro.EngineUI.App
                     CachedFileManager.DeferUpdates(file);
                     string details = this.GetFormContents() + this.GetAllHistory();
                     await FileIO.WriteTextAsync(file, details);
-                    Windows.Storage.Provider.FileUpdateStatus status = await CachedFileManager.CompleteUpdatesAsync(file);
+                    await CachedFileManager.CompleteUpdatesAsync(file);
                 }
             }
             catch (Exception exception)
@@ -815,7 +811,7 @@ namespace Obrotro.EngineUI.App
         private string GetFormContents()
         {
             ResourceManager resourceManager = new ResourceManager();
-            string data = $@"{resourceManager.MainResourceMap.GetValue("/Toolbar/block_connectionstrength/Text").ValueAsString}
+            return $@"{resourceManager.MainResourceMap.GetValue("/Toolbar/block_connectionstrength/Text").ValueAsString}
 _________________________________________
 {resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/item_network/Text").ValueAsString}
     {resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/item_roundtriptime/Text").ValueAsString}: {RoundTripScoreString}
@@ -841,7 +837,6 @@ _________________________________________
     {resourceManager.MainResourceMap.GetValue("/ConnectionStrengthIndicator/item_hostgateway/Text").ValueAsString}: {this.HostGateway}
 _________________________________________
 ";
-            return data;
         }
 
         public void OnFlyoutOpened()

@@ -41,10 +41,9 @@ internal static partial class KeyboardHelper
         // the message is posted.
         Thread thread = new Thread(() =>
         {
-            CCMResult rtnValue = NativeMethods.CCMPrivateSE_PostMessage(App.Parameters.SessionId, (uint)PInvoke.WM_KEYDOWN, (uint)uKey, uScanCode, false);
+            CCMResult rtnValue = NativeMethods.CCMPrivateSE_PostMessage(App.Parameters.SessionId, PInvoke.WM_KEYDOWN, uKey, uScanCode, false);
             Log.TraceInformation("Return value = {0}", rtnValue);
-        })
-        { };
+        });
         thread.Start();
         thread.Join();
     }
@@ -70,10 +69,9 @@ internal static partial class KeyboardHelper
 
         Thread thread = new Thread(() =>
         {
-            CCMResult rtnValue = NativeMethods.CCMPrivateSE_PostMessage(App.Parameters.SessionId, (uint)PInvoke.WM_KEYUP, (uint)uKey, uScanCode, true);
+            CCMResult rtnValue = NativeMethods.CCMPrivateSE_PostMessage(App.Parameters.SessionId, PInvoke.WM_KEYUP, uKey, uScanCode, true);
             Log.TraceInformation("Return value = {0}", rtnValue);
-        })
-        { };
+        });
         
         thread.Start();
         thread.Join();

@@ -84,12 +84,7 @@ internal sealed partial class MultiMonitorCustomLayoutControl : UserControl, ICo
         
         var selectedLayout = ViewModel.GetCurrentLayout();
         
-        var translateX = 0.0;
-        var translateY = 0.0;
-        var scaleX = 0.0;
-        var scaleY = 0.0;
-        
-        DisplayLayoutToCanvasUI(displays,out translateX,out translateY,out scaleX,out scaleY);
+        DisplayLayoutToCanvasUI(displays, out var translateX, out var translateY, out var scaleX, out var scaleY);
 
         foreach (var display in displays)
         {

@@ -36,7 +36,7 @@ namespace Obrotro.EngineUI.App
             Manager.IsMinimizable = false;
             Manager.IsResizable = false;
             Manager.PresenterKind = AppWindowPresenterKind.Overlapped;
-            Manager.WindowMessageReceived += Manager_WindowMessageReceived; ;
+            Manager.WindowMessageReceived += Manager_WindowMessageReceived;
             this.SetExtendedWindowStyle(ExtendedWindowStyle.ToolWindow);
             this.SetWindowStyle(WindowStyle.ClipSiblings | WindowStyle.MinimizeBox | WindowStyle.MaximizeBox);
             this.Show();

@@ -36,7 +36,7 @@ namespace Obrotro.EngineUI.App
             ViewModel.CloseWindow();
             DispatcherQueue.TryEnqueue(() =>
             {
-                ViewModel.OnConfigureLaterClicked(_RememberCheckBox?.IsChecked ?? false); ;
+                ViewModel.OnConfigureLaterClicked(_RememberCheckBox?.IsChecked ?? false);
             });
         }
     }

@@ -9,7 +9,6 @@ using System.Timers;
 using WinUIEx;
 
 using Window = Microsoft.UI.Xaml.Window;
-using WinUIWindow = Microsoft.UI.Xaml.Window;
 
 namespace Obrotro.EngineUI.App
 {
@@ -217,7 +216,7 @@ namespace Obrotro.EngineUI.App
                 if (App.MultiMonitorCustomLayoutWindow == null)
                     Session.MultiMonitorCustomLayout.CreateWindow();
 
-                (App.MultiMonitorCustomLayoutWindow as WinUIWindow)?.Show();
+                App.MultiMonitorCustomLayoutWindow?.Show();
             }
         }
 

@@ -176,7 +176,7 @@ internal static class SessionWatcher
         }
 
         uint processId;
-        uint threadId = Windows.Win32.PInvoke.GetWindowThreadProcessId(hWindow, out processId);
+        _ = Windows.Win32.PInvoke.GetWindowThreadProcessId(hWindow, out processId);
 
         var handle = Windows.Win32.PInvoke.OpenProcess(
             Windows.Win32.System.Threading.PROCESS_ACCESS_RIGHTS.PROCESS_QUERY_LIMITED_INFORMATION, false, processId);

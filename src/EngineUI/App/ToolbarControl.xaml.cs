@@ -228,7 +228,7 @@ namespace Obrotro.EngineUI.App
                 viewTitleBarMenuitem.Click +=
                 (_,_) =>
                 {
-                    ((System.Windows.Input.ICommand)ViewModel.PreferencesClickedCommand).Execute(null);
+                    ViewModel.PreferencesClickedCommand.Execute(null);
                 };
                 _MenuFlyout_Devices.Items.Add(viewTitleBarMenuitem);
 
@@ -270,8 +270,7 @@ namespace Obrotro.EngineUI.App
         {
             ToolBarEventLogger.LogToolBarButtonClickEventToTap("DesktopSwitch");
 
-            nint self = IntPtr.Zero;
-            self = (nint)App.SessionWindowHandle.Value;
+            nint self = App.SessionWindowHandle.Value;
 
             _MenuFlyout_SwitchDesktops.Items.Clear();
 

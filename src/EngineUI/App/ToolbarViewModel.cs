@@ -1027,7 +1027,7 @@ internal partial class ToolbarViewModel : ObservableObject
 
         //Set position
         float containerDpi = DisplayHelper.GetDpiScaleForMonitorWithPoint(Container.X + (Container.Width / 2), Container.Y);
-        X = Container.X + (Container.Width / 2) - ((double)Width * containerDpi / 2);
+        X = Container.X + (Container.Width / 2) - (Width * containerDpi / 2);
         Y = Container.Y;
 
         TraceModule.TraceInformation(new TC(), "Setting default state for the toolbar:");
@@ -1387,7 +1387,7 @@ internal partial class ToolbarViewModel : ObservableObject
             {
                 // A minimized target is restored first, since bringing a minimized window to the
                 // foreground leaves it iconic.
-                PInvoke.PostMessage(sessionHWnd, PInvoke.WM_SYSCOMMAND, (nuint)PInvoke.SC_RESTORE, 0);
+                PInvoke.PostMessage(sessionHWnd, PInvoke.WM_SYSCOMMAND, PInvoke.SC_RESTORE, 0);
             }
 
             // Foreground rights are handed to the other session's process so that it can activate
@@ -1426,7 +1426,7 @@ internal partial class ToolbarViewModel : ObservableObject
 
         CollapseAndExecute(() =>
         {
-            PInvoke.PostMessage(App.SessionWindowHandle, PInvoke.WM_SYSCOMMAND, (nuint)PInvoke.SC_RESTORE, (nint)default);
+            PInvoke.PostMessage(App.SessionWindowHandle, PInvoke.WM_SYSCOMMAND, PInvoke.SC_RESTORE, (nint)default);
             UpdateFullscreenRestoreButtons(maximized: false);
         });
     }
@@ -1441,7 +1441,7 @@ internal partial class ToolbarViewModel : ObservableObject
 
         CollapseAndExecute(() =>
         {
-            PInvoke.PostMessage(App.SessionWindowHandle, PInvoke.WM_SYSCOMMAND, (nuint)PInvoke.SC_MAXIMIZE, (nint)default);
+            PInvoke.PostMessage(App.SessionWindowHandle, PInvoke.WM_SYSCOMMAND, PInvoke.SC_MAXIMIZE, (nint)default);
             UpdateFullscreenRestoreButtons(maximized: true);
         });
     }
@@ -1524,10 +1524,7 @@ internal partial class ToolbarViewModel : ObservableObject
             App.MultiMonitorCustomLayoutWindow!.Closed += OnMultiMonitorCustomLayoutWindowClosed;
         }
 
-        MultiMonitorCustomLayoutWindow? customLayoutWindow = App.MultiMonitorCustomLayoutWindow;
-        if (customLayoutWindow == null)
-            return;
-        customLayoutWindow.Show();
+        App.MultiMonitorCustomLayoutWindow?.Show();
     }
 
     [RelayCommand]
@@ -1556,7 +1553,7 @@ internal partial class ToolbarViewModel : ObservableObject
         ToolBarEventLogger.LogToolBarButtonClickEventToTap("Minimize");
         CollapseAndExecute(() =>
         {
-            PInvoke.PostMessage(App.SessionWindowHandle, PInvoke.WM_SYSCOMMAND, (nuint)PInvoke.SC_MINIMIZE, (nint)default);
+            PInvoke.PostMessage(App.SessionWindowHandle, PInvoke.WM_SYSCOMMAND, PInvoke.SC_MINIMIZE, (nint)default);
         });
     }
 
@@ -1566,7 +1563,7 @@ internal partial class ToolbarViewModel : ObservableObject
         ToolBarEventLogger.LogToolBarButtonClickEventToTap("Disconnect");
         CollapseAndExecute(() =>
         {
-            PInvoke.PostMessage(App.SessionWindowHandle, PInvoke.WM_SYSCOMMAND, (nuint)PInvoke.SC_CLOSE, (nint)default);
+            PInvoke.PostMessage(App.SessionWindowHandle, PInvoke.WM_SYSCOMMAND, PInvoke.SC_CLOSE, (nint)default);
         });
     }
 

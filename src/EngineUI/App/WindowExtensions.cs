@@ -50,8 +50,7 @@ namespace Obrotro.EngineUI.App
             var processList = FindOwnerForWindows(windows);
             if (processList.Count == 0)
                 return HWND.Null;
-            var hWnd = FindHighestTopLevelWindowOfProcess(lowerBound, processList);
-            return hWnd;
+            return FindHighestTopLevelWindowOfProcess(lowerBound, processList);
         }
 
         private static List<HWND> FindDescendants(this HWND window)
